@@ -80,8 +80,9 @@ namespace KNmPaptuBD
         #region IAppServer Members
 
         /// <summary>
-        /// On a lost connection or timeout this logs in again and sends the same Delta once more;
-        /// an error in that second attempt escapes unwrapped, not as a COMException.
+        /// On a lost connection this logs in again and sends the same Delta once more; an error in
+        /// that second attempt escapes unwrapped, not as a COMException. A timeout is reported with
+        /// the inactivity message, since the server may already have applied the Delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -102,11 +103,9 @@ namespace KNmPaptuBD
                 object retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return retorno == null ? DBNull.Value : retorno;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException te)
             {
-                InicializaServer();
-                object retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return retorno == null ? DBNull.Value : retorno;
+                throw new COMException(te.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -403,8 +402,9 @@ namespace KNmPaptuBD
         }
 
         /// <summary>
-        /// Retries once after logging in again on connection loss or timeout; the repeated cast and
-        /// call sit outside any handler, so a second failure escapes unwrapped.
+        /// Retries once after logging in again on connection loss; the repeated cast and call sit
+        /// outside any handler, so a second failure escapes unwrapped. A timeout is reported with the
+        /// inactivity message, since the server may already have run the statement.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -430,14 +430,9 @@ namespace KNmPaptuBD
                 pDataOUT = paramOut;
                 return result;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException te)
             {
-                InicializaServer();
-                object[] paramIn = (object[])pDataIN;
-                object[] paramOut;
-                int result = com.EjecutarSQL(paramIn, out paramOut, out pStError);
-                pDataOUT = paramOut;
-                return result;
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -129,11 +129,18 @@ namespace KNmPaptuBD.Tests
         {
             var app = LoggedIn();
             var other = LoggedIn();
+            var writer = LoggedIn();
+            var runner = LoggedIn();
             string provider = Write(app, "ana;1");
             server.Abort();
             server = AppServerService.Open(port);
             object text = DBNull.Value;
             Assert.Equal("ana;1", Read(app, provider, ref text, out int count));
+            // A timeout leaves unknown whether the server applied the call, so writes are not sent again.
+            var unsent = Assert.Throws<COMException>(() => Write(writer, "beto;2"));
+            Assert.Contains("El tiempo de inactividad ha sido superado", unsent.Message);
+            unsent = Assert.Throws<COMException>(() => runner.EjecutarSQL(new object[] { "delete" }, out object rows, out string sqlError));
+            Assert.Contains("El tiempo de inactividad ha sido superado", unsent.Message);
             server.Abort();
             var lost = Assert.Throws<COMException>(() => other.Generic(DBNull.Value, out object generic));
             Assert.Contains("El tiempo de inactividad ha sido superado", lost.Message);
