@@ -54,22 +54,25 @@ namespace KNmPaptuBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // A login result of 1 is treated as failure and its text is raised to the COM caller.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A login result of 1, or a lost connection (g_data_out is then the integer 0), is
+            // treated as failure and its text is raised to the COM caller.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
 
         /// <summary>
-        /// Must be called before any other member; it replaces the channel without closing the
-        /// previous one.
+        /// Must be called before any other member; it aborts the previous channel before replacing
+        /// it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB; 
 
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)(com)).Abort();
             com = new ServiceWrapper<IAppServerWcfService>(valueA, valueB).Channel;
         }
 
