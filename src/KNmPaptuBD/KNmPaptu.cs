@@ -39,8 +39,8 @@ namespace KNmPaptuBD
         /// Kept so InicializaServer can rebuild the channel with the same arguments after a lost
         /// connection.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public KNmPaptu()
         {
@@ -53,7 +53,7 @@ namespace KNmPaptuBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A login result of 1, or a lost connection (g_data_out is then the integer 0), is
             // treated as failure and its text is raised to the COM caller.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
@@ -66,14 +66,14 @@ namespace KNmPaptuBD
         /// Must be called before any other member; it aborts the previous channel before replacing
         /// it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB; 
+            g_host = host;
+            g_port = port; 
 
             if (com != null)
                 ((System.ServiceModel.IClientChannel)(com)).Abort();
-            com = new ServiceWrapper<IAppServerWcfService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServerWcfService>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
