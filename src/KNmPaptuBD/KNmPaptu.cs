@@ -480,9 +480,9 @@ namespace KNmPaptuBD
             {
                 throw new COMException(fault.Message);
             }
-            catch (System.ServiceModel.CommunicationException b)
+            catch (System.ServiceModel.CommunicationException communication)
             {
-                throw new COMException(b.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException te)
             {
@@ -509,9 +509,9 @@ namespace KNmPaptuBD
             {
                 throw new COMException(fault.Message);
             }
-            catch (System.ServiceModel.CommunicationException b)
+            catch (System.ServiceModel.CommunicationException communication)
             {
-                throw new COMException(b.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException te)
             {
@@ -545,9 +545,9 @@ namespace KNmPaptuBD
             {
                 throw new COMException(fault.Message);
             }
-            catch (System.ServiceModel.CommunicationException b)
+            catch (System.ServiceModel.CommunicationException communication)
             {
-                throw new COMException(b.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException te)
             {
@@ -579,9 +579,9 @@ namespace KNmPaptuBD
             {
                 throw new COMException(fault.Message);
             }
-            catch (System.ServiceModel.CommunicationException b)
+            catch (System.ServiceModel.CommunicationException communication)
             {
-                throw new COMException(b.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException te)
             {
@@ -613,9 +613,9 @@ namespace KNmPaptuBD
             {
                 throw new COMException(fault.Message);
             }
-            catch (System.ServiceModel.CommunicationException b)
+            catch (System.ServiceModel.CommunicationException communication)
             {
-                throw new COMException(b.GetType().FullName + "  " + Message);
+                throw new COMException(communication.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException te)
             {
