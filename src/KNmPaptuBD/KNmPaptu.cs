@@ -571,9 +571,7 @@ namespace KNmPaptuBD
             try
             {
 
-                object[] InParam = (object[])pDataIN;
-                int Retorno = com.GenerarRMT(InParam);
-                return Retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException fault)
             {
@@ -606,8 +604,7 @@ namespace KNmPaptuBD
         {
             try
             {
-                object[] InParam = (object[])pDataIN;
-                com.AsignaEmpresa(InParam);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException fault)
             {
